@@ -439,9 +439,9 @@ namespace Resto.Front.Api.AutoPyrusTaskServiceWindowPlugin
             WindowColorsTheme colorsTheme = GetWindowColorsTheme();
             // Out-of-range multipliers are limited to 0.1..10 rather than rejected.
             double scaleMultiplier = GetDoubleSetting(WINDOW_SCALE_MULTIPLIER_SETTING, 1.0, 0.1, 10.0);
-            // The setting gives transparency, not opacity: a value of 30 gives card.Opacity 0.7.
-            // Values are limited to 0..100, and the default 100 makes the card fully transparent.
-            int windowOpacity = 100 - GetIntSetting(WINDOW_OPACITY_PERCENT_SETTING, 100, 0, 100);
+            // The setting gives opacity: a value of 30 gives card.Opacity 0.3.
+            // Values are limited to 0..100, and the default 100 makes the card fully opaque.
+            int windowOpacity = GetIntSetting(WINDOW_OPACITY_PERCENT_SETTING, 100, 0, 100);
             double dpiScale = GetMonitorDpiScale();
 
             ApplyColors(colorsTheme);
