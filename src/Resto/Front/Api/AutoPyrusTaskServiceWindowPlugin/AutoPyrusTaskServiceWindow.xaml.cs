@@ -148,7 +148,7 @@ namespace Resto.Front.Api.AutoPyrusTaskServiceWindowPlugin
             // keeps Hide from running again.
             if (Resto.Front.Api.AutoPyrusTaskServiceWindowPlugin.Properties.Settings.Default.hide_by_any_press && _showed)
             {
-                Hide();
+                Dispatcher.Invoke(() => { Hide(); });
                 return;
             }
 
