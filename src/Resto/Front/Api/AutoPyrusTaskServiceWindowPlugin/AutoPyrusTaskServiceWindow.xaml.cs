@@ -352,7 +352,7 @@ namespace Resto.Front.Api.AutoPyrusTaskServiceWindowPlugin
 
             // The monitor is made only if none exists and the handler is attached only once; a
             // stopped monitor is reused by Run.
-            if (System.Threading.Interlocked.CompareExchange(ref windowStateMonitor,
+            if (windowStateMonitor == null && System.Threading.Interlocked.CompareExchange(ref windowStateMonitor,
                 new WindowStateMonitor(iikoMainWindowPtr, 100), null) == null)
             {
                 windowStateMonitor.WindowStateChanged += IikoWindowStateMonitor_WindowStateChanged;
