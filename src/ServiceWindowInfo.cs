@@ -10,10 +10,10 @@ public class ServiceWindowInfo
     /// Corners are inclusive left-top and right-bottom; width and height come from their
     /// difference, e.g. (680,700)-(850,765) gives 170x65. Equal corners give an empty rectangle.
     /// </summary>
-    public ServiceWindowInfo(Point openButtonLeftTop, Point openButtonRightBottom, Point closeButttonLeftTop, Point closeButtonRightBottom)
+    public ServiceWindowInfo(Point openButtonLeftTop, Point openButtonRightBottom, Point closeButtonLeftTop, Point closeButtonRightBottom)
     {
         OpenButton = new Rectangle(openButtonLeftTop.X, openButtonLeftTop.Y, openButtonRightBottom.X - openButtonLeftTop.X, openButtonRightBottom.Y - openButtonLeftTop.Y);
-        CloseButton = new Rectangle(closeButttonLeftTop.X, closeButttonLeftTop.Y, closeButtonRightBottom.X - closeButttonLeftTop.X, closeButtonRightBottom.Y - closeButttonLeftTop.Y);
+        CloseButton = new Rectangle(closeButtonLeftTop.X, closeButtonLeftTop.Y, closeButtonRightBottom.X - closeButtonLeftTop.X, closeButtonRightBottom.Y - closeButtonLeftTop.Y);
     }
 
     public ServiceWindowInfo(Rectangle openButton, Rectangle closeButton)
