@@ -100,8 +100,8 @@ namespace Resto.Front.Api.AutoPyrusTaskServiceWindowPlugin
             this.InitializeComponent();
             this.Loaded += CardWindow_Loaded;
             Closed += CardWindow_Closed;
-            this.LostFocus += (e, o) => { _logger.Info($"LostFocus: {IsFocused}"); };
-            this.GotFocus += (e, o) => { _logger.Info($"GotFocus: {IsFocused}"); };
+            this.LostFocus += (sender, args) => { _logger.Info($"LostFocus: {IsFocused}"); };
+            this.GotFocus += (sender, args) => { _logger.Info($"GotFocus: {IsFocused}"); };
             // find handle to iiko window
             iikoMainWindowPtr = FindIikoMainWindow();
             // set flags
@@ -146,7 +146,7 @@ namespace Resto.Front.Api.AutoPyrusTaskServiceWindowPlugin
 
             // The hide_by_any_press setting hides the card for good on any click. Checking _showed
             // keeps Hide from running again.
-            if (Resto.Front.Api.AutoPyrusTaskServiceWindowPlugin.Properties.Settings.Default.hide_by_any_press && _showed)
+            if (Settings.Default.hide_by_any_press && _showed)
             {
                 Dispatcher.Invoke(() => { Hide(); });
                 return;
@@ -208,7 +208,7 @@ namespace Resto.Front.Api.AutoPyrusTaskServiceWindowPlugin
             if (windowStateMonitor != null)
             {
                 windowStateMonitor.WindowStateChanged -= IikoWindowStateMonitor_WindowStateChanged;
-                windowStateMonitor?.Dispose();
+                windowStateMonitor.Dispose();
                 windowStateMonitor = null;
             }
             StopMouseHook();
@@ -407,7 +407,7 @@ namespace Resto.Front.Api.AutoPyrusTaskServiceWindowPlugin
             // Error-correction level H keeps the code readable when part of it is covered or dim.
             QRCoder.QRCodeData qrCodeData = generator.CreateQrCode(content, QRCoder.QRCodeGenerator.ECCLevel.H);
             QRCoder.Xaml.XamlQRCode xamlQRCode = new QRCoder.Xaml.XamlQRCode(qrCodeData);
-            var drawingImage = xamlQRCode.GetGraphic(20, "#202020",  System.Windows.Media.Colors.White.ToString(), false); ;
+            var drawingImage = xamlQRCode.GetGraphic(20, "#202020",  System.Windows.Media.Colors.White.ToString(), false);
             // The generator object is kept so the Closed handler can dispose it.
             disposables.Add(xamlQRCode);
             qrImage.Source = drawingImage;
