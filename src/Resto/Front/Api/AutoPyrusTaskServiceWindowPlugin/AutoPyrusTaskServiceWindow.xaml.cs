@@ -110,7 +110,7 @@ namespace Resto.Front.Api.AutoPyrusTaskServiceWindowPlugin
             Topmost = false;
             this.Focusable = false;
             // Without this, clicking the card could take focus from the host program.
-            this.IsEnabled = false; // delibaretly made disabled to avoid focus and to allow clicks
+            this.IsEnabled = false; // deliberately made disabled to avoid focus and to allow clicks
             // attach to iiko window
             AttachWindowToOwner(iikoMainWindowPtr);
         }
@@ -318,7 +318,7 @@ namespace Resto.Front.Api.AutoPyrusTaskServiceWindowPlugin
             ShowInTaskbar = false;
             Topmost = false;
             this.Focusable = false;
-            this.IsEnabled = false; // delibaretly made disabled to avoid focus and to allow clicks
+            this.IsEnabled = false; // deliberately made disabled to avoid focus and to allow clicks
         }
 
         /// <summary>
@@ -374,7 +374,7 @@ namespace Resto.Front.Api.AutoPyrusTaskServiceWindowPlugin
                 {
                     switch (newState.Value)
                     {
-                        // ignore WindowState.Minimized: WindowState.Maximized cannot be followed it
+                        // WindowState.Minimized is ignored: the wait goes on until the window is restored
                         case WindowState.Normal:
                         case WindowState.Maximized:
                             Show();

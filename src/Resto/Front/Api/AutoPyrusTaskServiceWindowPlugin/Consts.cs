@@ -5,7 +5,7 @@ namespace Resto.Front.Api.AutoPyrusTaskServiceWindowPlugin
         public static class Settings
         {
             /// <summary>
-            /// Braced parts are placeholders that unshown code fills in.
+            /// Braced parts are placeholders that QRService fills in.
             /// </summary>
             public const string QrTemplate = "https://helpy.pyrus.com/helpy/{formId}/{taskId}/{crmId}";
             public const string FormName = "Ресторан";
